@@ -1,0 +1,6 @@
+namespace MMXSaveGameConverter
+{
+    public partial class App
+    {
+    }
+}
