@@ -1,0 +1,10 @@
+namespace MMXSaveGameConverter
+{
+    public partial class SaveGameControl
+    {
+        public SaveGameControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
