@@ -15,9 +15,17 @@ namespace MMXSaveGameConverter
 		public LgsReadState(string fullPath)
 		{
 			// Data and screenshot are sibling files sharing one base name. Both streams are
-			// registered so that Dispose closes them together.
-			LgsInput = _disposables.Add(File.OpenRead(Path.ChangeExtension(fullPath, ".lgs")));
-			PngInput = _disposables.Add(File.OpenRead(Path.ChangeExtension(fullPath, ".png")));
+			// registered so that Dispose closes them together, also when the second fails to open.
+			try
+			{
+				LgsInput = _disposables.Add(File.OpenRead(Path.ChangeExtension(fullPath, ".lgs")));
+				PngInput = _disposables.Add(File.OpenRead(Path.ChangeExtension(fullPath, ".png")));
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
 		}
 		public void Dispose()
 		{

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 
 namespace MMXSaveGameConverter
@@ -108,7 +109,7 @@ namespace MMXSaveGameConverter
 
         /// <summary>
         /// Dropped files take the same path as files created in a watched folder: they are filtered
-        /// by extension and delayed. Called from the UI thread, this waits at least 2 s per file.
+        /// by extension and delayed, and a file that is already listed is not added again.
         /// </summary>
         public void TryAdd(string[] files)
         {
@@ -213,14 +214,14 @@ namespace MMXSaveGameConverter
         }
 
         /// <summary>
-        /// Watcher events arrive on a worker thread. The collection is bound to the list, so it is
-        /// changed only on the dispatcher thread. The file is tried up to 5 times, 2 s apart. It is
-        /// listed only once it can be opened exclusively. If it is still locked after about 10 s,
-        /// it is dropped without a message.
+        /// The waiting runs on a pool thread, so the window stays responsive. The collection is bound
+        /// to the list, so it is changed only on the dispatcher thread. The file is tried up to 5
+        /// times, 2 s apart. It is listed only once it can be opened exclusively, and only if it is
+        /// not listed yet. If it is still locked after about 10 s, it is dropped without a message.
         /// </summary>
         private void OnFileCreated(object sender, FileSystemEventArgs e)
         {
-            _dispatcher.Invoke(() =>
+            Task.Run(() =>
             {
                 try
                 {
@@ -242,7 +243,11 @@ namespace MMXSaveGameConverter
                             {
                             }
 
-                            GetSave(e.FullPath, saveType.Value);
+                            _dispatcher.Invoke(() =>
+                            {
+                                if (!Items.Any(view => string.Equals(view.FullPath, e.FullPath, StringComparison.InvariantCultureIgnoreCase)))
+                                    GetSave(e.FullPath, saveType.Value);
+                            });
                             return;
                         }
                         catch (IOException)
@@ -294,8 +299,9 @@ namespace MMXSaveGameConverter
                     if (oldSaveType == null)
                         return;
 
-                    // Both calls run inline because this already runs on the dispatcher thread. A
-                    // new name without a save extension only removes the entry.
+                    // The removal runs inline because this already runs on the dispatcher thread;
+                    // the new name is then waited for like a created file. A new name without a
+                    // save extension only removes the entry.
                     OnFileDeleted(sender, new FileSystemEventArgs(WatcherChangeTypes.Deleted, Path.GetDirectoryName(e.OldFullPath) ?? string.Empty, e.OldName));
                     OnFileCreated(sender, new FileSystemEventArgs(WatcherChangeTypes.Created, Path.GetDirectoryName(e.FullPath) ?? string.Empty, e.Name));
                 }
