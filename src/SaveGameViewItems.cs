@@ -129,7 +129,7 @@ namespace MMXSaveGameConverter
         /// The item is added only after its reader has filled in the metadata. Any failure is
         /// logged and the file is left out of the list.
         /// </summary>
-        private void GetSave(string fullPath, SaveGameFormat value)
+        private void GetSave(string fullPath, SaveGameFormat format)
         {
             try
             {
@@ -141,10 +141,10 @@ namespace MMXSaveGameConverter
                     FullPath  = fullPath,
                     Directory = Path.GetDirectoryName(fullPath),
                     File      = Path.GetFileNameWithoutExtension(fullPath),
-                    Format    = value
+                    Format    = format
                 };
 
-                switch (value)
+                switch (format)
                 {
                     case SaveGameFormat.Xml:
                         FromXml(item);
@@ -159,7 +159,7 @@ namespace MMXSaveGameConverter
                         FromSave(item);
                         break;
                     default:
-                        throw new ArgumentOutOfRangeException(nameof(value));
+                        throw new ArgumentOutOfRangeException(nameof(format));
                 }
 
                 Add(item);
