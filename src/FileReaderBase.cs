@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Windows.Media.Imaging;
 using Legacy.Core.SaveGameManagement;
@@ -23,7 +24,7 @@ namespace MMXSaveGameConverter
 				SaveGameMeta         saveMeta = ReadSaveMeta(readerState);
 				// An unset DateTime falls back to year 1, so this is how a save with no valid
 				// timestamp is recognised and rejected before the item is updated.
-				if (saveMeta.Time.Year == 1)
+				if (saveMeta.Time.Year == DateTime.MinValue.Year)
 				{
 					throw new InvalidDataException();
 				}
