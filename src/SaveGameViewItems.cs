@@ -245,7 +245,7 @@ namespace MMXSaveGameConverter
 
                             _dispatcher.Invoke(() =>
                             {
-                                if (!Items.Any(view => string.Equals(view.FullPath, e.FullPath, StringComparison.InvariantCultureIgnoreCase)))
+                                if (FindItem(e.FullPath) == null)
                                     GetSave(e.FullPath, saveType.Value);
                             });
                             return;
@@ -273,8 +273,8 @@ namespace MMXSaveGameConverter
                     if (saveType == null)
                         return;
 
-                    // Paths are compared ignoring case. Only the first matching entry is removed.
-                    var file = Items.FirstOrDefault(view => string.Equals(view.FullPath, e.FullPath, StringComparison.InvariantCultureIgnoreCase));
+                    // Only the first matching entry is removed.
+                    var file = FindItem(e.FullPath);
                     if (file == null)
                         return;
 
@@ -310,6 +310,15 @@ namespace MMXSaveGameConverter
                     Console.Error.WriteLine(exception);
                 }
             });
+        }
+
+
+        /// <summary>
+        /// Paths are compared ignoring case. The first matching entry is returned, or null.
+        /// </summary>
+        private SaveGameViewItem FindItem(string fullPath)
+        {
+            return Items.FirstOrDefault(view => string.Equals(view.FullPath, fullPath, StringComparison.InvariantCultureIgnoreCase));
         }
 
 
